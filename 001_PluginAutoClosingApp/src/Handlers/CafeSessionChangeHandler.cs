@@ -49,7 +49,7 @@ namespace Plugin.AutoClosing.App.Handlers
                 var pluginConfig = PluginContext.PluginConfig;
                 PluginContext.Operations
                     .GetDeliveryOrders(onlyNotPrinted: false)
-                    .Where(item => item.Status != OrderStatus.Closed)
+                    .Where(item => item.Status != OrderStatus.CLOSED)
                     .Where(item => item.IsPaid())
                     .Where(item => !item.CheckAutoClosing())
                     .ToList()
@@ -76,11 +76,11 @@ namespace Plugin.AutoClosing.App.Handlers
 
             Log.Information("A suitable order {Number} was found when opening a shift.", deliveryOrder.Number);
 
-            if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.SelfService)
+            if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.SELF_DELIVERY)
             {
                 SelfDeliveryOrderHandle(pluginConfig, deliveryOrder);
             }
-            else if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.Courier)
+            else if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.COURIER_DELIVERY)
             {
                 CourierDeliveryOrderHandle(pluginConfig, deliveryOrder);
             }
@@ -99,7 +99,7 @@ namespace Plugin.AutoClosing.App.Handlers
                 return;
             }
 
-            if (deliveryOrder.DeliveryStatus == Resto.Front.Api.Data.Brd.DeliveryStatus.OnTheWay)
+            if (deliveryOrder.DeliveryStatus == Resto.Front.Api.Data.Brd.DeliveryStatus.ON_THE_WAY)
             {
                 if (!pluginConfig.DeliverySessionCloseRule.IsClosingOnWayStatus)
                 {
@@ -111,7 +111,7 @@ namespace Plugin.AutoClosing.App.Handlers
                 deliveryOrder.MarkAsAutoClosing();
             }
             
-            if (deliveryOrder.DeliveryStatus == Resto.Front.Api.Data.Brd.DeliveryStatus.Delivered)
+            if (deliveryOrder.DeliveryStatus == Resto.Front.Api.Data.Brd.DeliveryStatus.DELIVERED)
             {
                 if (!pluginConfig.DeliverySessionCloseRule.IsClosingDeliveredStatus)
                 {
@@ -134,12 +134,12 @@ namespace Plugin.AutoClosing.App.Handlers
             }
 
             // Items.Any on an empty list is false, so an order with no items counts as both all
-            // Cooked and all Ready, and takes the first branch.
-            bool IsPreparedForDelivery = !deliveryOrder.Items.Any(productitem => productitem.Status != OrderItemStatus.Cooked);
-            bool IsPrepared = !deliveryOrder.Items.Any(productitem => productitem.Status != OrderItemStatus.Ready);
+            // STARTED and all COOKED, and takes the first branch.
+            bool IsPreparedForDelivery = !deliveryOrder.Items.Any(productitem => productitem.Status != OrderItemStatus.STARTED);
+            bool IsPrepared = !deliveryOrder.Items.Any(productitem => productitem.Status != OrderItemStatus.COOKED);
 
-            // When every item is Cooked, the decision rests on IsClosingCookingStatus alone and
-            // the Ready branch is not tried.
+            // When every item is STARTED, the decision rests on IsClosingCookingStatus alone and
+            // the COOKED branch is not tried.
             if (IsPreparedForDelivery)
             {
                 if (!pluginConfig.SelfDeliverySessionCloseRule.IsClosingCookingStatus)

@@ -26,7 +26,7 @@ namespace Plugin.AutoClosing.App.Workers
             // is retried on the next tick.
             PluginContext.Operations
                 .GetDeliveryOrders(onlyNotPrinted: false)
-                .Where(item => item.Status != OrderStatus.Closed)
+                .Where(item => item.Status != OrderStatus.CLOSED)
                 .Where(item => item.IsPaid())
                 .Where(item => item.CheckAutoClosing())
                 .ToList()
@@ -39,12 +39,13 @@ namespace Plugin.AutoClosing.App.Workers
                         Log.Information("Order {OrderNumber}:{OrderId} try to close. Status: {Status}", deliveryOrder.Number, deliveryOrder.Id, deliveryOrder.Status);
 
                         CloseOrder(deliveryOrder);
+                        deliveryOrder.MarkAsClosed();
 
                         Log.Information("Order {OrderNumber}:{OrderId} closed successfully.", deliveryOrder.Number, deliveryOrder.Id);
                     }
                     catch (EntityNotFoundException ex)
                     {
-                        Logger.Error(ex, ex.Message);
+                        Log.Error(ex, ex.Message);
                     }
                     catch (EntityAlreadyInUseException)
                     {
@@ -74,16 +75,16 @@ namespace Plugin.AutoClosing.App.Workers
         }
 
         /// <summary>
-        /// Orders with a service type other than SelfService or Courier are silently skipped and
+        /// Orders with a service type other than SELF_DELIVERY or COURIER_DELIVERY are silently skipped and
         /// match again on every tick.
         /// </summary>
         private void CloseOrder(IDeliveryOrder deliveryOrder)
         {
-            if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.SelfService)
+            if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.SELF_DELIVERY)
             {
                 CloseSelfDeliveryOrder(deliveryOrder);
             }
-            else if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.Courier)
+            else if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.COURIER_DELIVERY)
             {
                 CloseCourierDeliveryOrder(deliveryOrder);
             }

@@ -1,4 +1,4 @@
-using Awesome.Worker.Proto;
+using Awesome.Worker.Base;
 using System;
 using System.Collections.Generic;
 using System.Reactive.Disposables;

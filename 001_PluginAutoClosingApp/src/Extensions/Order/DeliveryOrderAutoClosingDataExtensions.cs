@@ -26,6 +26,20 @@ namespace Plugin.AutoClosing.App.Extensions.Order
             Storage.Storage.Save();
             return order;
         }
+        /// <summary>
+        /// Sets Closed on the order's entry, so the next session closing drops it, and saves the
+        /// whole storage. An order with no entry is left as it is.
+        /// </summary>
+        public static IOrder MarkAsClosed(this IDeliveryOrder order)
+        {
+            var data = Storage.Storage.GetData(order.Id);
+            if (data != null)
+            {
+                data.Closed = true;
+                Storage.Storage.Save();
+            }
+            return order;
+        }
         public static bool CheckAutoClosing(this IDeliveryOrder order)
         {
             // An order with no stored entry counts as not marked.

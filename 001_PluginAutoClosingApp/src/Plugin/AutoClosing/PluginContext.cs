@@ -6,7 +6,9 @@ using Plugin.AutoClosing.App.DependencyInjection.Modules;
 using Plugin.AutoClosing.App.Models.Config;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Security;
+using Serilog;
 using System;
+using System.IO;
 
 namespace Plugin.AutoClosing
 {
@@ -34,8 +36,14 @@ namespace Plugin.AutoClosing
 
         public static void ResetModule() => Controller.ResetModule();
         public static void SetModule(NinjectModule module) => Controller.SetModule(module);
+        /// <summary>
+        /// Points Serilog at plugin.log in the data storage directory.
+        /// </summary>
         public static void Initialize()
         {
+            Log.Logger = new LoggerConfiguration()
+                .WriteTo.File(Path.Combine(Integration.GetDataStorageDirectoryPath(), "plugin.log"))
+                .CreateLogger();
         }
     }
 }
