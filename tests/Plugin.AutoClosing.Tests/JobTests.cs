@@ -10,7 +10,6 @@ using Plugin.AutoClosing.App.Handlers;
 using Plugin.AutoClosing.App.Models;
 using Plugin.AutoClosing.App.Models.Config;
 using Plugin.AutoClosing.App.Workers;
-using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
 using Serilog;
 using Xunit;
@@ -23,21 +22,6 @@ namespace Plugin.AutoClosing.Tests
 {
     public class JobTests
     {
-        /// <summary>
-        /// A front whose order list starts with an order it no longer holds.
-        /// </summary>
-        private class GhostFront : InMemoryFront, IOperationService
-        {
-            public GhostFront(string data, string configs) : base(data, configs)
-            {
-            }
-
-            public DeliveryOrder Ghost { get; set; }
-
-            IReadOnlyList<IDeliveryOrder> IOperationService.GetDeliveryOrders(bool onlyNotPrinted) =>
-                new[] { Ghost }.Concat(GetDeliveryOrders(onlyNotPrinted)).ToList();
-        }
-
         [Fact]
         public void StartWritesDefaultConfigAndLogsDirectoriesAndDisposeUnsubscribes()
         {
@@ -176,7 +160,7 @@ namespace Plugin.AutoClosing.Tests
         [Fact]
         public void WorkerClosesMarkedPaidOrdersPastAnOrderThatIsGone()
         {
-            using (var run = new PluginRun(createFront: (data, configs) => new GhostFront(data, configs)))
+            using (var run = new PluginRun())
             {
                 run.EditConfig(StatusRules);
                 var courier = run.Change(Order(COURIER_DELIVERY, ON_THE_WAY));
@@ -184,7 +168,7 @@ namespace Plugin.AutoClosing.Tests
                 var unmarked = run.Change(Order(COURIER_DELIVERY, WAITING));
                 var ghost = Order(COURIER_DELIVERY, ON_THE_WAY);
                 ghost.MarkAsAutoClosing();
-                ((GhostFront)run.Front).Ghost = ghost;
+                run.Front.Ghost = ghost;
 
                 new DeliveryCloseWorker(false).Elapsed();
                 Assert.Equal(OrderStatus.CLOSED, courier.Status);

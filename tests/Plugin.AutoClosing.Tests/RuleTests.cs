@@ -1,10 +1,6 @@
 using FrontHost;
 using Plugin.AutoClosing.App.Extensions;
 using Plugin.AutoClosing.App.Extensions.Order;
-using Resto.Front.Api;
-using Resto.Front.Api.Data.Security;
-using Resto.Front.Api.Editors;
-using Resto.Front.Api.Exceptions;
 using Xunit;
 using static Plugin.AutoClosing.Tests.PluginRun;
 using static Resto.Front.Api.Data.Brd.DeliveryStatus;
@@ -15,21 +11,6 @@ namespace Plugin.AutoClosing.Tests
 {
     public class RuleTests
     {
-        /// <summary>
-        /// A front that refuses the first submits as made against a modified order.
-        /// </summary>
-        private class FlakyFront : InMemoryFront, IOperationService
-        {
-            public FlakyFront(string data, string configs) : base(data, configs)
-            {
-            }
-
-            public int Failures { get; set; }
-
-            ISubmittedEntities IOperationService.SubmitChanges(IEditSession editSession, ICredentials credentials) =>
-                Failures-- > 0 ? throw new EntityModifiedException("The order has been modified.") : SubmitChanges(editSession, credentials);
-        }
-
         [Fact]
         public void IsPaidCountsOverpaidAndZeroSumOrdersAsPaid()
         {
@@ -52,9 +33,10 @@ namespace Plugin.AutoClosing.Tests
         [Fact]
         public void TrySetExternalDataRetriesAfterAModifiedOrder()
         {
-            using (var run = new PluginRun(createFront: (data, configs) => new FlakyFront(data, configs) { Failures = 2 }))
+            using (var run = new PluginRun())
             {
                 var order = run.Change(Order(COURIER_DELIVERY, WAITING));
+                run.Front.Failures = 2;
                 order.TrySetExternalData("closing", "yes");
                 Assert.Equal("yes", order.GetExternalData<string>("closing"));
             }
