@@ -75,8 +75,8 @@ namespace Plugin.AutoClosing.App.Workers
         }
 
         /// <summary>
-        /// Orders with a service type other than SELF_DELIVERY or COURIER_DELIVERY are silently skipped and
-        /// match again on every tick.
+        /// Orders with a service type other than SELF_DELIVERY or COURIER_DELIVERY are silently
+        /// skipped and match again on every tick.
         /// </summary>
         private void CloseOrder(IDeliveryOrder deliveryOrder)
         {
