@@ -91,7 +91,9 @@ namespace Plugin.AutoClosing.App.Extensions.Order
             // The order is re-read, so the edit is made against its current version.
             order = order.GetCurrentVersion();
             editSession.AddOrderExternalData(key, serializedData, true, order);
-            editSession.SubmitChanges(operationService);
+            // A constraint violation returns null: nothing was saved, so no success is logged.
+            if (editSession.SubmitChanges(operationService) == null)
+                return null;
             Log.Information("Set external data to order {OrderNum}:{OrderId} key:{Key} data:{@Data}", 
                 order.Number, order.Id, key, externalData);
             return externalData;

@@ -66,7 +66,7 @@ namespace Plugin.AutoClosing.App.Helpers.Config
         public virtual void Save(TConfig config)
         {
             var configPath = GetConfigFilePath();
-            var text = config.ToXml();
+            var text = GetConfigAsString(config);
             File.WriteAllText(configPath, text);
         }
     }
