@@ -135,12 +135,12 @@ namespace Plugin.AutoClosing.App.Handlers
 
             // Items.Any on an empty list is false, so an order with no items counts as both all
             // STARTED and all COOKED, and takes the first branch.
-            bool IsPreparedForDelivery = !deliveryOrder.Items.Any(productitem => productitem.Status != OrderItemStatus.STARTED);
-            bool IsPrepared = !deliveryOrder.Items.Any(productitem => productitem.Status != OrderItemStatus.COOKED);
+            bool isFullCookingStarted = !deliveryOrder.Items.Any(productitem => productitem.Status != OrderItemStatus.STARTED);
+            bool isFullCookingCompleted = !deliveryOrder.Items.Any(productitem => productitem.Status != OrderItemStatus.COOKED);
 
             // When every item is STARTED, the decision rests on IsClosingCookingStatus alone and
             // the COOKED branch is not tried.
-            if (IsPreparedForDelivery)
+            if (isFullCookingStarted)
             {
                 if (!pluginConfig.SelfDeliverySessionCloseRule.IsClosingCookingStatus)
                 {
@@ -151,7 +151,7 @@ namespace Plugin.AutoClosing.App.Handlers
 
                 deliveryOrder.MarkAsAutoClosing();
             }
-            else if (IsPrepared)
+            else if (isFullCookingCompleted)
             {
                 if (!pluginConfig.SelfDeliverySessionCloseRule.IsClosingCookedStatus)
                 {
