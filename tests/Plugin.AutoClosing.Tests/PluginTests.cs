@@ -20,7 +20,7 @@ using static Resto.Front.Api.Data.Organization.OrderServiceTypes;
 
 namespace Plugin.AutoClosing.Tests
 {
-    public class JobTests
+    public class PluginTests
     {
         [Fact]
         public void StartWritesDefaultConfigAndLogsDirectoriesAndDisposeUnsubscribes()
